@@ -12,7 +12,7 @@ namespace DemoMobileApp
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginPage : ContentPage
     {
-        string Url = "https://mobile.example/MobileService.svc/";
+        string Url = Environment.GetEnvironmentVariable("MOBILE_SERVICE_URL") ?? "https://mobile.example/MobileService.svc/";
         HttpClient _client = new HttpClient();
         Cache _cache = new Cache();
 

@@ -11,7 +11,7 @@ namespace DemoMobileApp
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RegisterPage : ContentPage
 	{
-		private string Url = "http://mobile.example/MobileService.svc/";
+		private string Url = Environment.GetEnvironmentVariable("MOBILE_SERVICE_URL") ?? "http://mobile.example/MobileService.svc/";
 		private HttpClient _client = new HttpClient();
 
 		public RegisterPage()
