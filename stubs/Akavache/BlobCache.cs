@@ -59,7 +59,7 @@ namespace Akavache.Sqlite3
         {
             return Observable.Start(() =>
             {
-                var json = Execute("SELECT Value FROM CacheElement WHERE Key = $key AND (Expiration IS NULL OR Expiration > $value)", key, DateTimeOffset.UtcNow.UtcTicks);
+                var json = Execute("SELECT Value FROM CacheElement WHERE Key = $key AND (Expiration IS NULL OR Expiration > $expiration)", key, expiration: DateTimeOffset.UtcNow.UtcTicks);
                 if (json == null)
                 {
                     throw new KeyNotFoundException("The given key was not present in the cache: " + key);
