@@ -29,7 +29,7 @@ namespace DemoMobileApp
 			Regex regex = new Regex(@"^(?=.*[a-z])(?=.*[A-Z])(?=.*\d).{8,15}$");
             var match = regex.Match(txtConfirmPassword.Text ?? string.Empty);
 
-			if (string.IsNullOrWhiteSpace(txtConfirmPassword.Text))
+			if (string.IsNullOrWhiteSpace(txtEmail.Text) || string.IsNullOrWhiteSpace(txtConfirmPassword.Text) || string.IsNullOrWhiteSpace(txtName.Text) || string.IsNullOrWhiteSpace(txtPhoneNo.Text))
 			{
 				await DisplayAlert ("Error", "Please fill in all the field.", "OK");
                 return;

@@ -67,11 +67,12 @@ namespace Tests
         [Fact]
         public void RegisterPageChecksThePasswords()
         {
-            var output = Phone("btnRegister", "btnRegister", "txtConfirmPassword=weak", "btnRegister",
-                "txtPassword=Secret123", "txtConfirmPassword=Secret124", "btnRegister", "show");
+            var output = Phone("btnRegister", "btnRegister", "txtEmail=ann@example.com", "txtName=Ann", "txtPhoneNo=555", "txtConfirmPassword=weak", "btnRegister",
+                "txtPassword=Secret123", "txtConfirmPassword=Secret124", "btnRegister", "show",
+                "txtEmail=", "txtPassword=Secret123", "txtConfirmPassword=Secret123", "btnRegister");
 
             Assert.Contains("Page: RegisterPage\n", output);
-            Assert.Equal(new[] { "Alert: Error: Please fill in all the field. [OK]", "Alert: Error: Password is not complex enough. [OK]", "Alert: Error: 2 Password not same. [OK]" }, Alerts(output));
+            Assert.Equal(new[] { "Alert: Error: Please fill in all the field. [OK]", "Alert: Error: Password is not complex enough. [OK]", "Alert: Error: 2 Password not same. [OK]", "Alert: Error: Please fill in all the field. [OK]" }, Alerts(output));
             Assert.Contains("txtPassword: entry \"\"", output);
             Assert.Contains("txtConfirmPassword: entry \"\"", output);
         }
@@ -112,7 +113,7 @@ namespace Tests
             Dispose();
 
             var output = Phone("lblUsername=bob", "lblPassword=Secret123", "btnLogin",
-                "btnRegister", "txtPassword=Secret123", "txtConfirmPassword=Secret123", "btnRegister");
+                "btnRegister", "txtEmail=bob@example.com", "txtPassword=Secret123", "txtConfirmPassword=Secret123", "txtName=Bob", "txtPhoneNo=555", "btnRegister");
 
             Assert.StartsWith("Alert: Error: Connection refused", Alerts(output)[0]);
             Assert.Equal("Alert: Error: Error Encounter. [OK]", Alerts(output)[1]);
