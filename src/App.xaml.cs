@@ -52,12 +52,10 @@ namespace DemoMobileApp
                 // suspended or killed.
                 BlobCache.Secure.Flush();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Failures are caught and dropped so a flush error never crashes the app while it
                 // goes to sleep.
-                var str1 = ex.Message;
-                var str2 = ex.InnerException?.Message;
             }
         }
 

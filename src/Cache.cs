@@ -23,10 +23,8 @@ namespace DemoMobileApp
                 // either way.
                 await BlobCache.Secure.Invalidate(key);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var ex1 = ex.Message;
-                var ex2 = ex.InnerException?.Message;
             }
         }
 
@@ -36,8 +34,7 @@ namespace DemoMobileApp
             {
                 // A missing key surfaces as KeyNotFoundException; other errors still propagate to
                 // the caller.
-                var obj = await BlobCache.Secure.GetObject<T>(key);
-                return obj;
+                return await BlobCache.Secure.GetObject<T>(key);
             }
             catch (System.Collections.Generic.KeyNotFoundException)
             {
