@@ -53,23 +53,23 @@ namespace DemoMobileApp
 
 			try
 			{
-				string regset = "UserRegister";
+				string restAction = "UserRegister";
 				var json = JsonConvert.SerializeObject(new RegReq { Email = txtEmail.Text, Name = txtName.Text, PhoneNo = txtPhoneNo.Text, Username = txtEmail.Text, Password = txtPassword.Text});
 				var content = new StringContent(json, Encoding.UTF8, "application/json");
-				var response = await _client.PostAsync(Url + regset, content);
-				string rv = await response.Content.ReadAsStringAsync();
+				var response = await _client.PostAsync(Url + restAction, content);
+				string respJson = await response.Content.ReadAsStringAsync();
 
-				var jsonResult = JsonConvert.DeserializeObject<string>(rv); 				
-				var credentials = JsonConvert.DeserializeObject<RegResp>(jsonResult);
+				var jsonResult = JsonConvert.DeserializeObject<string>(respJson); 				
+				var regResp = JsonConvert.DeserializeObject<RegResp>(jsonResult);
 
-				if(credentials.ErrCode == "000")
+				if(regResp.ErrCode == "000")
 				{
 					await DisplayAlert ("Success", ".", "OK");
 					await Navigation.PopAsync();
 
 			        Navigation.PushAsync (new LoginPage());
 				}
-				else if(credentials.ErrCode == "001")
+				else if(regResp.ErrCode == "001")
 				{
 					await DisplayAlert ("Failed", "Email Exist.", "OK");
 					txtEmail.Focus();
