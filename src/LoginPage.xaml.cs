@@ -28,15 +28,15 @@ namespace DemoMobileApp
 
         void Login()
         {
-            if (string.IsNullOrWhiteSpace(lblUsername.Text) || string.IsNullOrWhiteSpace(lblPassword.Text))
+            if (string.IsNullOrWhiteSpace(txtUsername.Text) || string.IsNullOrWhiteSpace(txtPassword.Text))
             {
                 FillBlank();
                 return;
             }
 
             LoginReq req = new LoginReq();
-            req.Username = lblUsername.Text.ToLower().Trim();
-            req.Password = lblPassword.Text;
+            req.Username = txtUsername.Text.ToLower().Trim();
+            req.Password = txtPassword.Text;
             req.DeviceToken = CrossPushNotification.Current.Token;
             req.Platform = Device.OS.ToString();
             LoginUser(req);
@@ -91,8 +91,8 @@ namespace DemoMobileApp
 
         async void WrongLogin()
         {
-            lblPassword.Text = string.Empty;
-            if (string.IsNullOrWhiteSpace(lblPassword.Text) || string.IsNullOrWhiteSpace(lblUsername.Text))
+            txtPassword.Text = string.Empty;
+            if (string.IsNullOrWhiteSpace(txtPassword.Text) || string.IsNullOrWhiteSpace(txtUsername.Text))
             {
                 await layoutPassword.TranslateTo(-5, 0, 100);
                 await layoutPassword.TranslateTo(10, 0, 100);
@@ -102,7 +102,7 @@ namespace DemoMobileApp
 
         void FillBlank()
         {
-            if (string.IsNullOrWhiteSpace(lblUsername.Text))
+            if (string.IsNullOrWhiteSpace(txtUsername.Text))
             {
                 borderUsername.Color = Color.Red;
             }
@@ -111,7 +111,7 @@ namespace DemoMobileApp
                 borderUsername.Color = Color.White;
             }
 
-            if (string.IsNullOrWhiteSpace(lblPassword.Text))
+            if (string.IsNullOrWhiteSpace(txtPassword.Text))
             {
                 borderPassword.Color = Color.Red;
             }
@@ -142,10 +142,10 @@ namespace DemoMobileApp
         }
         void UsernameCompleted(object sender, EventArgs e)
         {
-            lblPassword.Focus();
+            txtPassword.Focus();
         }
 
-        void lblPassword_Completed(object sender, EventArgs e)
+        void txtPassword_Completed(object sender, EventArgs e)
         {
             Login();
         }

@@ -85,8 +85,8 @@ namespace Tests
             Assert.Contains("Alert: Success: . [OK]\nPage: LoginPage\n", output);
             Assert.Equal("Alert: Failed: Email Exist. [OK]", Alerts(output).Last());
 
-            output = Phone("lblUsername=Ann@Example.com", "lblPassword=wrong", "btnLogin", "show", "lblPassword=Secret123", "lblPassword", "show");
-            Assert.Contains("lblPassword: entry \"\"", output);
+            output = Phone("txtUsername=Ann@Example.com", "txtPassword=wrong", "btnLogin", "show", "txtPassword=Secret123", "txtPassword", "show");
+            Assert.Contains("txtPassword: entry \"\"", output);
             Assert.Contains("Page: MainPage\n", output);
             Assert.Contains("ImgPic: image http://images.example/wp-content/uploads/2017/08/cropped-pic08.jpg", output);
 
@@ -102,7 +102,7 @@ namespace Tests
         {
             File.WriteAllText(usersFile, "[{ \"Username\": \"bob\", \"Password\": \"Secret123\", \"Picture\": \"AQID\" }]");
 
-            var output = Phone("lblUsername=Bob", "lblPassword=Secret123", "btnLogin", "show");
+            var output = Phone("txtUsername=Bob", "txtPassword=Secret123", "btnLogin", "show");
 
             Assert.Contains("ImgPic: image stream of 3 bytes", output);
         }
@@ -112,7 +112,7 @@ namespace Tests
         {
             Dispose();
 
-            var output = Phone("lblUsername=bob", "lblPassword=Secret123", "btnLogin",
+            var output = Phone("txtUsername=bob", "txtPassword=Secret123", "btnLogin",
                 "btnRegister", "txtEmail=bob@example.com", "txtPassword=Secret123", "txtConfirmPassword=Secret123", "txtName=Bob", "txtPhoneNo=555", "btnRegister");
 
             Assert.StartsWith("Alert: Error: Connection refused", Alerts(output)[0]);
