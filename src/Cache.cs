@@ -44,9 +44,8 @@ namespace DemoMobileApp
             }
         }
 
-        // The key of the object.
-        // The actual object.
-
+        /// <param name="key">The key of the object.</param>
+        /// <param name="value">The actual object.</param>
         public async Task InsertObject<T>(string key, T value)
         {
             // Passing null as the expiration keeps the entry until it is removed.
